@@ -1,0 +1,12 @@
+static class ElementJoiner {
+  public static string ToJoinedString(ValueItem[] items) {
+    int index = 0;
+    string[] texts = new string[items.Length];
+    for (index = 0; index < items.Length; index++)
+      texts[index] = items[index].ToString();
+    if (texts.Length != 0)
+      return string.Join(",", texts);
+    // An empty array gives null, not an empty string.
+    return null;
+  }
+}

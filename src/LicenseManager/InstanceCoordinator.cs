@@ -1,0 +1,64 @@
+namespace LicenseManager
+{
+  internal sealed partial class InstanceCoordinator : NetworkCheckServer, System.IDisposable
+  {
+    /// <summary>
+    /// Membership depends on MachineIdentity equality: same key, machine and user.
+    /// </summary>
+    readonly System.Collections.Generic.ISet<MachineIdentity> knownInstances = (System.Collections.Generic.ISet<MachineIdentity>) new System.Collections.Generic.HashSet<MachineIdentity>();
+    readonly am crypto;
+    readonly MachineIdentity identity;
+    readonly System.Threading.CancellationTokenSource cancellation = new System.Threading.CancellationTokenSource();
+    private System.Threading.Tasks.Task receiveTask;
+    private bool disposed;
+
+    public InstanceCoordinator(MachineIdentity pAesKeyFactory)
+    {
+      this.crypto = (am) new al(pAesKeyFactory.GetKeyBytes());
+      this.identity = pAesKeyFactory;
+    }
+
+    public void Start()
+    {
+      // Call Start before Stop or Dispose, because Dispose waits on this task.
+      this.receiveTask = this.RunReceiveLoopAsync(this.cancellation.Token);
+    }
+
+    public void Stop()
+    {
+      this.Dispose();
+    }
+
+    public bool IsDisposed()
+    {
+      return this.disposed;
+    }
+
+    private void SetDisposed(bool pDisposing)
+    {
+      this.disposed = pDisposing;
+    }
+
+    public void Dispose()
+    {
+      this.Dispose(true);
+      System.GC.SuppressFinalize((object) this);
+    }
+
+    protected void Dispose(bool pDisposing)
+    {
+      // A second call returns early, so Stop and Dispose may both run.
+      if (this.IsDisposed())
+        return;
+      if (pDisposing)
+      {
+        // Cancel first so the receive loop can end; Wait then blocks until it has.
+        this.cancellation.Cancel();
+        this.cancellation.Dispose();
+        this.receiveTask.Wait();
+        this.receiveTask.Dispose();
+      }
+      this.SetDisposed(true);
+    }
+  }
+}

@@ -1,0 +1,75 @@
+using System.Linq;
+
+internal static class RangeCodec
+{
+    /// <summary>
+    /// ushort 값을 범위로 변환
+    /// 
+    /// 3, 4, 5, 7, 8, 10
+    /// ==>
+    /// 3-5,7,8,10
+    /// 
+    /// 하나만일 때는 3만 
+    /// ==> 3
+    /// </summary>
+    public static string FormatRanges(ushort[] x)
+    {
+        // After sorting and removing duplicates, a value minus its index stays the same across a
+        // run of consecutive numbers. For example, 3,4,5,7,8,10 gives 3,3,3,4,4,5, so each run
+        // forms one group. Runs shorter than three are written as single values.
+        return string.Join(",", x.Distinct()
+            .OrderBy(v => v)
+            .Select((v, i) => new ValueDelta<ushort, int>(v, v - i))
+            .GroupBy(p => p.aei())
+            .Select(g => g.Count() < 3 ?
+                          string.Join(",", g.Select(p => p.aeh().ToString("")).ToArray()) :
+                          g.First().aeh() + "-" + g.Last().aeh()).ToArray());
+    }
+
+    /// <summary>
+    /// 범위 문자열
+    /// 
+    /// 3-5,7,8,10
+    /// 을 다시 
+    /// 
+    /// 3, 4, 5, 7, 8, 10으로 변환한다.
+    /// </summary>
+    public static ushort[] ParseRanges(string x)
+    {
+        // Null, empty or whitespace-only input returns an empty array.
+        return string.IsNullOrEmpty(x?.Trim()) == false ?
+            x.Trim().Split(',')
+                    .SelectMany(token =>
+                    {
+                        /// 콤마로 나누어진 요소에 - 이가 포함될 수 있다.
+                        var y = token.Trim().Split('-');
+
+                        if (y.Length == 2)
+                        {
+                            if (ushort.TryParse(y[0].Trim(), out var xy) &&
+                                ushort.TryParse(y[1].Trim(), out var yy))
+                            {
+                                // A reversed range such as "5-3" gives a negative count, so
+                                // Enumerable.Range throws ArgumentOutOfRangeException.
+                                return Enumerable.Range(xy, yy - xy + 1)
+                                                 .Select(n => (ushort)n);
+                            }
+                        }
+
+                        if (y.Length == 1)
+                        {
+                            if (ushort.TryParse(token.Trim(), out var y1))
+                            {
+                                return new ushort[] { y1 };
+                            }
+                        }
+
+                        // Tokens that do not parse, such as "a" or "1-2-3", add nothing and are
+                        // dropped without an error.
+                        return new ushort[] { };
+                    })
+                    .Distinct()
+                    .OrderBy(v => v)
+                    .ToArray() : new ushort[] { };
+    }
+}
