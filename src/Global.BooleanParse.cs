@@ -1,5 +1,5 @@
 static class ElementJoiner {
-  public static string ToJoinedString(ValueItem[] items) {
+  public static string ToJoinedString(IAddress[] items) {
     int index = 0;
     string[] texts = new string[items.Length];
     for (index = 0; index < items.Length; index++)

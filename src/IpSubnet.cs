@@ -2,7 +2,7 @@ using System;
 using System.Net;
 using System.Net.Sockets;
 
-internal sealed class IpSubnet : SubnetBase, IEquatable<IpSubnet>
+internal sealed class IpSubnet : IAddress, IEquatable<IpSubnet>
 {
 private int? cachedHashCode;
 

@@ -1,3 +1,5 @@
+using Org.BouncyCastle.Crypto.Generators;
+
 internal sealed class KeyDeriver : KeyDerivationBase
 {
 	public byte[] Derive(byte[] seed)
@@ -9,6 +11,6 @@ internal sealed class KeyDeriver : KeyDerivationBase
 		byte keyLength = 40;
 		// The seed is passed as both inputs, and 40 bytes come back: 32 for the cipher key plus 8
 		// for the IV.
-		return KeyDerivationEngine.xb(material, material, cost, blockSize, parallelization, keyLength);
+		return SCrypt.Generate(material, material, cost, blockSize, parallelization, keyLength);
 	}
 }

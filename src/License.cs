@@ -19,6 +19,14 @@ internal sealed class License : ILicenseSummary
 		get { return licenseKey; }
 	}
 
+	/// <summary>
+	/// The first five characters of the key, enough for a user to recognise it.
+	/// </summary>
+	public string ShortLicenseKey
+	{
+		get { return new string(licenseKey.Take(5).ToArray()); }
+	}
+
 	public int CustomerID
 	{
 		get

@@ -9,7 +9,7 @@ using System;
 [global::System.Runtime.InteropServices.ComVisible(true)]
 internal interface LicenseBase
 {
-    bool IsComplete
+    bool IsLicensed
     {
         get;
     }
@@ -18,32 +18,32 @@ internal interface LicenseBase
     /// Handlers receive cancellable arguments before work starts. Finished gets plain context
     /// arguments.
     /// </summary>
-    event EventHandler<CancellableContextEventArgs> Started;
+    event EventHandler<CancellableContextEventArgs> Validated;
 
-    event EventHandler<ContextEventArgs> Finished;
+    event EventHandler<ContextEventArgs> Activated;
 
-    void Open(string featureName);
+    void LoadFromXml(string featureName);
 
-    bool Exists(string featureName);
+    bool ValidateKey(string featureName);
 
-    int IndexOf(string featureName);
+    int Activate(string featureName);
 
-    void Remove(string featureName);
+    void DeployPortable(string featureName);
 
-    int Read(out License info);
+    int TryLoad(out License info);
 
-    bool MoveNext();
+    bool CheckLicense();
 
-    bool IsEmpty();
+    bool IsLicenseValid();
 
-    void Close();
+    void ClearStorage();
 }
 
 internal interface IHeaderCodec
 {
-    bool TryDecode(byte[] encryptedData, out au decryptedData);
+    bool TryDecode(byte[] encryptedData, out Cysaren.Licensing.NetworkCheck.MachineIdentity decryptedData);
 
-    byte[] Encode(au file);
+    byte[] Encode(Cysaren.Licensing.NetworkCheck.MachineIdentity file);
 }
 
 internal interface KeyValidator
@@ -53,17 +53,17 @@ internal interface KeyValidator
 
 internal interface IHashComparer
 {
-    bool AreEqual(byte[] headerByteMatch, byte[] length);
+    bool Verify(byte[] headerByteMatch, byte[] length);
 }
 
 internal interface KeyDerivationBase
 {
-    byte[] Transform(byte[] bytesToSend);
+    byte[] Derive(byte[] bytesToSend);
 }
 
 internal interface ILicenseReader
 {
-    byte[] Load(string hostUrl);
+    byte[] ReadKey(string hostUrl);
 }
 
 internal interface IArrayPermuter

@@ -16,7 +16,7 @@ internal sealed class LicenseKeyReader : ILicenseReader
 	{
 		// The characters must be un-permuted with the same seed used when the key was built, or
 		// the decoding gives different bytes.
-		string reordered = new string(permuter.aat<char>(licenseKey.ToCharArray()).ToArray());
+		string reordered = new string(permuter.Convert<char>(licenseKey.ToCharArray()).ToArray());
 		byte[] decoded = decoder.Decode(reordered);
 		// The header stays in the clear: it seeds the key derivation and is also prepended to the
 		// output. A key shorter than 5 bytes yields a short header and an empty payload.

@@ -29,7 +29,7 @@ internal sealed class LicenseManager : LicenseBase
     {
         get
         {
-            return new MachineContext(this._product, this._version).sp();
+            return new MachineContext(this._product, this._version).IsStored();
         }
     }
 
@@ -56,7 +56,7 @@ internal sealed class LicenseManager : LicenseBase
     public bool ValidateKey(string licenseKey)
     {
         string text = StripLicenseKey(licenseKey);
-        if (this._keyValidator.qt(text))
+        if (this._keyValidator.Accepts(text))
         {
             return false;
         }
@@ -76,7 +76,7 @@ internal sealed class LicenseManager : LicenseBase
         // they just yield fewer bytes.
         byte[] hash = Enumerable.ToArray<byte>(Enumerable.Concat<byte>(Enumerable.Take<byte>(Enumerable.Skip<byte>((IEnumerable<byte>)licBody, 10), 16), (IEnumerable<byte>)this._signature));
         SignatureVerifier verifier = new SignatureVerifier(this._publicKey);
-        return verifier.aag(Encoding.Unicode.GetBytes(this._product), hash);
+        return verifier.Verify(Encoding.Unicode.GetBytes(this._product), hash);
     }
 
     private static string StripLicenseKey(string key)
@@ -98,7 +98,7 @@ internal sealed class LicenseManager : LicenseBase
         {
             return 1;
         }
-        if (this._keyValidator.qt(text))
+        if (this._keyValidator.Accepts(text))
         {
             return 2;
         }
@@ -127,7 +127,7 @@ internal sealed class LicenseManager : LicenseBase
         MachineContext context = new MachineContext(this._product, this._version);
         try
         {
-            context.sq(text);
+            context.Store(text);
         }
         catch (Exception ex)
         {
@@ -143,7 +143,7 @@ internal sealed class LicenseManager : LicenseBase
     {
         byte[] hash = Enumerable.ToArray<byte>(Enumerable.Concat<byte>(Enumerable.Take<byte>(Enumerable.Skip<byte>((IEnumerable<byte>)licBody, 10), 16), (IEnumerable<byte>)this._signature));
         SignatureVerifier verifier = new SignatureVerifier(this._publicKey);
-        return verifier.aag(Encoding.Unicode.GetBytes(this._product), hash);
+        return verifier.Verify(Encoding.Unicode.GetBytes(this._product), hash);
     }
 
     /// <summary>
@@ -156,12 +156,12 @@ internal sealed class LicenseManager : LicenseBase
         LicenseFileStore store = new LicenseFileStore(this._product, this._version);
         try
         {
-            bool result = store.sa();
-            string text2 = result ? store.sf() : context.sr();
+            bool result = store.Exists();
+            string text2 = result ? store.Read() : context.Read();
             byte[] data = BuildLicenseKey(text2);
-            license = new License(data, text2, store.sa());
+            license = new License(data, text2, store.Exists());
             string text = StripLicenseKey(license.LicenseKey);
-            if (this._keyValidator.qt(text))
+            if (this._keyValidator.Accepts(text))
             {
                 return 2;
             }
@@ -188,7 +188,7 @@ internal sealed class LicenseManager : LicenseBase
     public bool IsLicenseValid()
     {
         License license;
-        return TryLoad(out license) == 0 && this._keyValidator.qt(license.LicenseKey);
+        return TryLoad(out license) == 0 && this._keyValidator.Accepts(license.LicenseKey);
     }
 
     /// <summary>
@@ -199,7 +199,7 @@ internal sealed class LicenseManager : LicenseBase
         MachineContext context = new MachineContext(this._product, this._version);
         try
         {
-            context.ss();
+            context.Delete();
         }
         catch (Exception ex)
         {
@@ -216,9 +216,9 @@ internal sealed class LicenseManager : LicenseBase
         {
             throw new InvalidOperationException("Cannot deploy invalid license as portable.");
         }
-        string key = new MachineContext(this._product, this._version).sr();
+        string key = new MachineContext(this._product, this._version).Read();
         // A portable deployment is requested only when the licence lacks time-based activation.
-        bool portable = !license.FeatureFlags.HasFlag(ProductLicenseFeatureFlags.SupportsTimeBasedActivation);
-        new LicenseFileStore(this._product, this._version).sg(key, target, portable);
+        bool portable = !((ProductLicenseFeatureFlags)license.FeatureFlags).HasFlag(ProductLicenseFeatureFlags.SupportsTimeBasedActivation);
+        new LicenseFileStore(this._product, this._version).Write(key, target, portable);
     }
 }

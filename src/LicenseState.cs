@@ -34,7 +34,7 @@ sealed class LicenseState :
         new LicenseState(115);
     public static LicenseState LowerQ =
         new LicenseState(113);
-    public static LicenseState Ack =
+    public static LicenseState Tcp =
         new LicenseState(6);
     public static LicenseState Dc1 =
         new LicenseState(17);

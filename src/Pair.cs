@@ -235,7 +235,7 @@ internal static class FirewallSession
     /// <summary>
     /// Kinds 3, 4 and 5 all use the local provider. Kind 0 throws NotSupportedException.
     /// </summary>
-    public static FirewallProvider CreateProvider()
+    public static FirewallProvider GetInstance()
     {
         var kind = FirewallSession.GetProviderKind();
         switch (kind)

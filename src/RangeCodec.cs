@@ -20,10 +20,10 @@ internal static class RangeCodec
         return string.Join(",", x.Distinct()
             .OrderBy(v => v)
             .Select((v, i) => new ValueDelta<ushort, int>(v, v - i))
-            .GroupBy(p => p.aei())
+            .GroupBy(p => p.GroupId())
             .Select(g => g.Count() < 3 ?
-                          string.Join(",", g.Select(p => p.aeh().ToString("")).ToArray()) :
-                          g.First().aeh() + "-" + g.Last().aeh()).ToArray());
+                          string.Join(",", g.Select(p => p.PortNumber().ToString("")).ToArray()) :
+                          g.First().PortNumber() + "-" + g.Last().PortNumber()).ToArray());
     }
 
     /// <summary>

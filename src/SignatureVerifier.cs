@@ -1,7 +1,7 @@
 using System.Linq;
 using System.Security.Cryptography;
 
-internal sealed class SignatureVerifier : bs
+internal sealed class SignatureVerifier : IHashComparer
 {
     private readonly byte[] publicKeyBlob;
 

@@ -1,12 +1,12 @@
-namespace LicenseManager
+namespace Cysaren.Licensing.NetworkCheck
 {
-  internal sealed partial class InstanceCoordinator : NetworkCheckServer, System.IDisposable
+  internal sealed partial class InstanceCoordinator : INetworkCheckServer, System.IDisposable
   {
     /// <summary>
     /// Membership depends on MachineIdentity equality: same key, machine and user.
     /// </summary>
     readonly System.Collections.Generic.ISet<MachineIdentity> knownInstances = (System.Collections.Generic.ISet<MachineIdentity>) new System.Collections.Generic.HashSet<MachineIdentity>();
-    readonly am crypto;
+    readonly IHeaderCodec crypto;
     readonly MachineIdentity identity;
     readonly System.Threading.CancellationTokenSource cancellation = new System.Threading.CancellationTokenSource();
     private System.Threading.Tasks.Task receiveTask;
@@ -14,7 +14,7 @@ namespace LicenseManager
 
     public InstanceCoordinator(MachineIdentity pAesKeyFactory)
     {
-      this.crypto = (am) new al(pAesKeyFactory.GetKeyBytes());
+      this.crypto = (IHeaderCodec) new AesHeaderCodec(pAesKeyFactory.GetKeyBytes());
       this.identity = pAesKeyFactory;
     }
 

@@ -1,21 +1,21 @@
-namespace LicenseManager
+namespace Cysaren.Licensing.NetworkCheck
 {
   internal static class LicenseFactory2
   {
-    public static NetworkCheckServer CreateValidator(hb pLicense)
+    public static INetworkCheckServer CreateValidator(ILicense pLicense)
     {
       // Both factories use the same check, so the validator and the tracker either both coordinate
       // or both do nothing.
       return LicenseFactory2.ShouldCoordinateInstances(pLicense) ?
-        (NetworkCheckServer)new InstanceCoordinator(new MachineIdentity(LicenseFactory2.HashLicenseKey(pLicense.LicenseKey))) :
-        (NetworkCheckServer)new NullInstanceCoordinator();
+        (INetworkCheckServer)new InstanceCoordinator(new MachineIdentity(LicenseFactory2.HashLicenseKey(pLicense.LicenseKey))) :
+        (INetworkCheckServer)new NullInstanceCoordinator();
     }
 
-    public static NetworkCheckClient CreateInstanceTracker(hb pLicense)
+    public static ILicenseInfoProvider CreateInstanceTracker(ILicense pLicense)
     {
       return LicenseFactory2.ShouldCoordinateInstances(pLicense) ?
-        new an(new MachineIdentity(LicenseFactory2.HashLicenseKey(pLicense.LicenseKey)), pLicense.InstanceCount) :
-        (NetworkCheckClient)new at();
+        new InstanceTracker(new MachineIdentity(LicenseFactory2.HashLicenseKey(pLicense.LicenseKey)), pLicense.InstanceCount) :
+        (ILicenseInfoProvider)new NullInstanceTracker();
     }
 
     private static byte[] HashLicenseKey(string pLicenseKey)
@@ -25,15 +25,15 @@ namespace LicenseManager
         return cryptographyShA256.ComputeHash(System.Text.Encoding.Unicode.GetBytes(pLicenseKey));
     }
 
-    private static bool ShouldCoordinateInstances(hb pLicense)
+    private static bool ShouldCoordinateInstances(ILicense pLicense)
     {
       var instanceCount = pLicense.InstanceCount;
       // More than 25 instances skips coordination.
-      if (instanceCount > 25 || hp.bcu(pLicense))
+      if (instanceCount > 25 || pLicense.Validate() != 0)
         return false;
       var folderPath = System.IO.Path.GetPathRoot(System.Reflection.Assembly.GetExecutingAssembly().Location);
       // An empty path root skips the drive check.
-      if (!string.IsNullOrEmpty(folderPath) && PortableLicenseWriter.se(folderPath))
+      if (!string.IsNullOrEmpty(folderPath) && LicenseFileStore.Exists(folderPath))
         return false;
 
       return true;

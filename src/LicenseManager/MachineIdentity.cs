@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 
-namespace LicenseManager
+namespace Cysaren.Licensing.NetworkCheck
 {
   /// <summary>
   /// Equality covers key bytes, machine name and user name; GetHashCode uses the same three fields,

@@ -1,9 +1,9 @@
-namespace LicenseManager
+namespace Cysaren.Licensing.NetworkCheck
 {
   /// <summary>
   /// Used when coordination is skipped: Start, Stop and Dispose do nothing.
   /// </summary>
-  internal sealed class NullInstanceCoordinator : NetworkCheckServer, System.IDisposable
+  internal sealed class NullInstanceCoordinator : INetworkCheckServer, System.IDisposable
   {
     public void Dispose()
     {

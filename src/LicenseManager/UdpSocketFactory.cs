@@ -1,7 +1,7 @@
 using System.Net;
 using System.Net.Sockets;
 
-namespace LicenseManager
+namespace Cysaren.Licensing.NetworkCheck
 {
   internal sealed class UdpSocketFactory
   {

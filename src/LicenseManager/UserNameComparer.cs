@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace LicenseManager
+namespace Cysaren.Licensing.NetworkCheck
 {
   internal sealed class UserNameComparer : System.Collections.Generic.IComparer<MachineIdentity>
   {

@@ -11,12 +11,12 @@ namespace Cysaren.Licensing
 		/// </summary>
 		public static ILicenseInfoProvider CreateClient()
 		{
-			return NetworkCheckHelper.CreateClient( LicenseFactory.CreateLicense() );
+			return NetworkCheck.LicenseFactory2.CreateInstanceTracker( LicenseFactory.CreateLicense() );
 		}
 
 		public static INetworkCheckServer CreateServer()
 		{
-			return NetworkCheckHelper.CreateServer( LicenseFactory.CreateLicense() );
+			return NetworkCheck.LicenseFactory2.CreateValidator( LicenseFactory.CreateLicense() );
 		}
 
 		/// <summary>

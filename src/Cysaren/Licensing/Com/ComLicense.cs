@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using System.Windows;
-using System.Windows.Threading;
+using System.Threading;
 using Application = System.Windows.Forms.Application;
 
 namespace Cysaren.Licensing.Com
@@ -10,7 +9,7 @@ namespace Cysaren.Licensing.Com
 	public class ComLicense : IComLicense, IComLicenseInformation, IComLicenseManagement
 	{
 		private readonly ILicense wrappedLicense;
-		private readonly Dispatcher dispatcher;
+		private readonly SynchronizationContext context;
 		private IComLicenseEvents events;
 
 
@@ -87,9 +86,9 @@ namespace Cysaren.Licensing.Com
 
 		private void OnKeyChanged(object sender, ContextEventArgs eventArgs)
 		{
-			// Invoke runs the COM sink on the thread that created this object and blocks until the
+			// Send runs the COM sink on the thread that created this object and blocks until the
 			// sink returns.
-			dispatcher.Invoke(new Action(RaiseKeyChanged));
+			context.Send(_ => RaiseKeyChanged(), null);
 
 			void RaiseKeyChanged()
 			{
@@ -108,9 +107,9 @@ namespace Cysaren.Licensing.Com
 
 		private void OnKeyChanging(object sender, CancellableContextEventArgs eventArgs)
 		{
-			// Invoke is synchronous, so any cancel the COM sink sets is already on eventArgs when
+			// Send is synchronous, so any cancel the COM sink sets is already on eventArgs when
 			// this handler returns.
-			dispatcher.Invoke(new Action(RaiseKeyChanging));
+			context.Send(_ => RaiseKeyChanging(), null);
 
 			void RaiseKeyChanging()
 			{
@@ -132,8 +131,9 @@ namespace Cysaren.Licensing.Com
 			wrappedLicense.KeyChanged += OnKeyChanged;
 
 			// If a key event fires on another thread, this captured thread must be pumping
-			// messages, or Invoke waits.
-			dispatcher = Dispatcher.CurrentDispatcher;
+			// messages, or Send waits. Mono's WPF Dispatcher cannot invoke, so the thread's
+			// synchronization context is used; a thread without one runs the sink directly.
+			context = SynchronizationContext.Current ?? new SynchronizationContext();
 
 			wrappedLicense.KeyChanging += OnKeyChanging;
 		}

@@ -60,7 +60,7 @@ namespace Cysaren.Licensing.UI
 
 			// The application icon is used only when this assembly is itself the entry point. When
 			// hosted by another program, the key icon is used.
-			Icon = Assembly.GetEntryAssembly() == GetType().Assembly ? new Icon(Resources.Resources.ApplicationIcon(), 16, 16) : new Icon(Resources.Resources.KeyIcon(), 16, 16);
+			Icon = Assembly.GetEntryAssembly() == GetType().Assembly ? new Icon(Resources.Resources.GetSetupIcon(), 16, 16) : new Icon(Resources.Resources.GetProductIcon(), 16, 16);
 
 			Text = LicenseKeyDialogResources.WindowTitle();
 			labelHeader.Text = LicenseKeyDialogResources.LicenseKeyLabelText();
@@ -69,7 +69,7 @@ namespace Cysaren.Licensing.UI
 
 			// ToBitmap yields a separate bitmap, so the temporary 48x48 icon can be disposed right
 			// away.
-			using (var icon = new Icon(Resources.Resources.KeyIcon(), 48, 48))
+			using (var icon = new Icon(Resources.Resources.GetProductIcon(), 48, 48))
 				image.Image = icon.ToBitmap();
 
 			exampleLabel.Text = LicenseKeyDialogResources.LicenseKeyExampleText();
@@ -83,7 +83,7 @@ namespace Cysaren.Licensing.UI
 		/// Initializes a new instance of the <see cref="LicenseKeyDialog"/> class.
 		/// </summary>
 		/// <param name="pLicenseManagement">The license details.</param>
-		public LicenseKeyDialog(ILicenseDetails pLicenseManagement)
+		public LicenseKeyDialog(ILicenseManager pLicenseManagement)
 			: this()
 		{
 			// The handlers below dereference m_ViewModel, so the dialog must be built through this
@@ -133,7 +133,7 @@ namespace Cysaren.Licensing.UI
 		/// <param name="e">Event data</param>
 		private void OnCustomerAreaButtonClick(object sender, EventArgs e)
 		{
-			CustomerAreaLauncher.Launch();
+			BrowserLinks.OpenCustomerArea();
 		}
 
 		/// <summary>

@@ -112,7 +112,7 @@ namespace Cysaren.Licensing.UI
             try
             {
                 // Check for network and new licenses
-                networkCheckResult = await NetworkCheckFactory.CreateClient().NetworkCheckAsync();
+                networkCheckResult = await NetworkCheckFactory.CreateClient().GetLicenseInfoAsync();
 
                 // Close dialog
                 if (networkCheckResult.IsExclude())
