@@ -44,7 +44,7 @@ namespace Cysaren.Licensing.Tests
         {
             store.Store(StoredGarbageKey);
             Process program = Start("/registerOrQuery /product Cysaren /version 1.0 /title \"'Activate'\"");
-            PressKey("Activate", "Escape");
+            PressKey(program, "Activate", "Escape");
             Assert.Equal(1, Exit(program));
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -53,20 +54,25 @@ namespace Cysaren.Licensing.Tests
         }
 
         /// <summary>
-        /// Waits for a window of another process whose title starts with pTitle and sends it a key.
+        /// Waits for a window of the program whose title starts with pTitle and sends it a key; a
+        /// program that shows no such window is ended.
         /// </summary>
-        protected static void PressKey(string pTitle, string pKey)
+        protected static void PressKey(Process pProgram, string pTitle, string pKey)
         {
             var deadline = DateTime.UtcNow.AddSeconds(30);
             while (true)
             {
-                var window = Xdotool("search --name \"^" + pTitle + "\"").Split('\n').FirstOrDefault(line => line.Length > 0);
+                var window = Xdotool("search --onlyvisible --name \"^" + pTitle + "\"").Split('\n').FirstOrDefault(line => line.Length > 0);
                 if (window != null)
                 {
                     Xdotool("key --window " + window + " " + pKey);
                     return;
                 }
-                Assert.True(DateTime.UtcNow < deadline, "no window titled " + pTitle);
+                if (DateTime.UtcNow > deadline)
+                {
+                    pProgram.Kill();
+                    Assert.Fail("no window titled " + pTitle + ":\n" + pProgram.StandardError.ReadToEnd());
+                }
                 Thread.Sleep(250);
             }
         }
@@ -83,14 +89,36 @@ namespace Cysaren.Licensing.Tests
         }
 
         /// <summary>
-        /// Runs pBody on a thread of its own, as a program's UI thread, while pSteps act on the forms
-        /// it opens: each step is tried on the open forms, newest first, until it returns true.
+        /// Mono's Windows Forms hands asynchronous work to the first thread that used it, so every
+        /// dialog of the test process runs on this one thread, as on a program's UI thread.
+        /// </summary>
+        private static readonly BlockingCollection<Action> UiWork = StartUiThread();
+
+        private static BlockingCollection<Action> StartUiThread()
+        {
+            var work = new BlockingCollection<Action>();
+            var thread = new Thread(() =>
+            {
+                foreach (Action action in work.GetConsumingEnumerable())
+                    action();
+            });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.CurrentUICulture = System.Globalization.CultureInfo.GetCultureInfo("en");
+            thread.Start();
+            return work;
+        }
+
+        /// <summary>
+        /// Runs pBody on the UI thread while pSteps act on the forms it opens: each step is tried
+        /// on the open forms, newest first, until it returns true.
         /// </summary>
         protected static T RunDialog<T>(Func<T> pBody, params Func<Form, bool>[] pSteps)
         {
             T result = default(T);
             ExceptionDispatchInfo error = null;
-            var thread = new Thread(() =>
+            var done = new ManualResetEventSlim();
+            UiWork.Add(() =>
             {
                 var timer = new System.Windows.Forms.Timer { Interval = 300 };
                 int step = 0;
@@ -110,11 +138,11 @@ namespace Cysaren.Licensing.Tests
                     error = ExceptionDispatchInfo.Capture(exception);
                 }
                 timer.Dispose();
+                // Lets Mono hand the closing of the windows on to the X server.
+                Application.DoEvents();
+                done.Set();
             });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.CurrentUICulture = System.Globalization.CultureInfo.GetCultureInfo("en");
-            thread.Start();
-            Assert.True(thread.Join(60000), "the dialog did not close");
+            Assert.True(done.Wait(60000), "the dialog did not close");
             error?.Throw();
             return result;
         }
