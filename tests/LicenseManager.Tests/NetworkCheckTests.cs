@@ -53,7 +53,7 @@ namespace Cysaren.Licensing.Tests
 
             Assert.Equal(DialogResult.OK, result);
             Assert.Contains(" 1 other host(s)", description);
-            Assert.Contains(" allows 0 parallel", description);
+            Assert.Contains(" allows 0 instance(s)", description);
         }
 
         [Fact]
