@@ -144,15 +144,16 @@ internal sealed class FirewallRuleSetup
         ProcessStartInfo startInfo = new ProcessStartInfo();
         startInfo.Verb = "runas";
         startInfo.FileName = Assembly.GetExecutingAssembly().Location;
-        // Passes the original arguments on by cutting off the executable part, e.g. "app.exe
-        // /addFirewallRule" becomes " /addFirewallRule".
-        startInfo.Arguments = Environment.CommandLine.Substring(Environment.GetCommandLineArgs()[0].Length);
+        // Passes the original arguments on by cutting off the executable part and its quotes, e.g.
+        // "app.exe /addFirewallRule" or "\"app.exe\" /addFirewallRule" becomes " /addFirewallRule".
+        startInfo.Arguments = Environment.CommandLine.Substring(Environment.GetCommandLineArgs()[0].Length + (Environment.CommandLine.StartsWith("\"") ? 2 : 0));
 
         try
         {
-            Process process = Process.Start(startInfo);
-
-            process.WaitForExit();
+            using (Process process = Process.Start(startInfo))
+            {
+                process.WaitForExit();
+            }
         }
         catch (Win32Exception)
         {

@@ -143,7 +143,7 @@ internal sealed class Inflate
                 if (this.storedRemaining > 0)
                 {
                     int length = Math.Min(count, this.storedRemaining);
-                    this.bitReader.ReadRaw(buf, pos, length);
+                    length = this.bitReader.ReadRaw(buf, pos, length);
                     this.window.Write(buf, pos, length);
                     this.storedRemaining -= length;
                     count -= length;
@@ -426,12 +426,14 @@ internal sealed class Inflate
         }
 
         /// <summary>
-        /// Bypasses the bit buffer, so it must follow AlignToByte.
+        /// Bypasses the bit buffer, so it must follow AlignToByte. Returns the bytes read, which a
+        /// short read makes fewer than len.
         /// </summary>
-        internal void ReadRaw(byte[] block, int off, int len)
+        internal int ReadRaw(byte[] block, int off, int len)
         {
             int bytes_read = stream.Read(block, off, len);
             position += bytes_read << 3;
+            return bytes_read;
         }
     }
 

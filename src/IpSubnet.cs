@@ -70,7 +70,6 @@ for (var i = 0; i < bytes.Length; ++i)
 {
 bytes[i] |= (byte) (maskBytes[i] ^ 0xFF);
 }
-bytes[bytes.Length - 1] &= 0xFE;
 return new IPAddress(bytes);
 }
 
@@ -87,7 +86,6 @@ for (var i = 0; i < bytes.Length; ++i)
 {
 bytes[i] &= maskBytes[i];
 }
-bytes[bytes.Length - 1] |= 0x01;
 return new IPAddress(bytes);
 }
 

@@ -116,13 +116,13 @@ internal sealed class FirewallManager
     {
       Verb = "runas",
       FileName = System.Reflection.Assembly.GetExecutingAssembly().Location,
-      Arguments = Environment.CommandLine.Substring(Environment.GetCommandLineArgs()[0].Length)
+      Arguments = Environment.CommandLine.Substring(Environment.GetCommandLineArgs()[0].Length + (Environment.CommandLine.StartsWith("\"") ? 2 : 0))
     };
 
     try
     {
-      Process p = Process.Start(info);
-      p.WaitForExit();
+      using (Process p = Process.Start(info))
+        p.WaitForExit();
     }
     catch (Win32Exception)
     {

@@ -47,10 +47,8 @@ internal static class RangeCodec
                         if (y.Length == 2)
                         {
                             if (ushort.TryParse(y[0].Trim(), out var xy) &&
-                                ushort.TryParse(y[1].Trim(), out var yy))
+                                ushort.TryParse(y[1].Trim(), out var yy) && xy <= yy)
                             {
-                                // A reversed range such as "5-3" gives a negative count, so
-                                // Enumerable.Range throws ArgumentOutOfRangeException.
                                 return Enumerable.Range(xy, yy - xy + 1)
                                                  .Select(n => (ushort)n);
                             }
@@ -64,8 +62,8 @@ internal static class RangeCodec
                             }
                         }
 
-                        // Tokens that do not parse, such as "a" or "1-2-3", add nothing and are
-                        // dropped without an error.
+                        // Tokens that do not parse, such as "a" or "1-2-3", and reversed ranges such
+                        // as "5-3" add nothing and are dropped without an error.
                         return new ushort[] { };
                     })
                     .Distinct()

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Net;
 using Xunit;
 
 namespace Cysaren.Licensing.Tests
@@ -39,6 +40,20 @@ namespace Cysaren.Licensing.Tests
             Assert.NotEqual(0, Exit(program));
             Assert.Contains("Parameter /executable is missing or could not be parsed.", errors);
             Assert.False(File.Exists(RulesFile));
+        }
+
+        [Fact]
+        public void AReversedPortRangeIsDroppedLikeOtherTokensThatDoNotParse()
+        {
+            Assert.Equal(new ushort[] { 3, 4, 5, 7 }, RangeCodec.ParseRanges("5-3, 3-5, 7, a"));
+        }
+
+        [Fact]
+        public void ASubnetSpansFromItsNetworkToItsBroadcastAddress()
+        {
+            Assert.True(IpSubnet.TryParse("192.168.1.77/24", out IpSubnet subnet));
+            Assert.Equal(IPAddress.Parse("192.168.1.0"), subnet.GetNetworkAddress());
+            Assert.Equal(IPAddress.Parse("192.168.1.255"), subnet.GetBroadcastAddress());
         }
     }
 }

@@ -103,8 +103,9 @@ namespace Cysaren.Licensing.UI
         {
             // Pause dialog during network check
             retryButton.Enabled = false;
-            // With retry disabled, neither a click nor Enter (the AcceptButton) can start a second
-            // check while this one is awaited.
+            changeKeyButton.Enabled = false;
+            // With retry and change key disabled, neither a click nor Enter (the AcceptButton) can
+            // start a second check while this one is awaited.
             UseWaitCursor = true;
             // If IsExclude holds, the dialog stays open and its texts are rebuilt from the new
             // result. Otherwise setting DialogResult to OK closes a modally shown dialog without
@@ -132,6 +133,7 @@ namespace Cysaren.Licensing.UI
                 // The button is restored whether the check succeeds or throws, so the user can
                 // always try again.
                 retryButton.Enabled = true;
+                changeKeyButton.Enabled = true;
                 retryButton.Focus();
                 UseWaitCursor = false;
             }
@@ -156,7 +158,8 @@ namespace Cysaren.Licensing.UI
 			}
 			this.Text = NetworkCheckDialogResources.GetWindowTitle();
 
-            labelHeader.Font = new Font(labelHeader.Font, FontStyle.Bold);
+            if (!labelHeader.Font.Bold)
+                labelHeader.Font = new Font(labelHeader.Font, FontStyle.Bold);
             labelHeader.Text = NetworkCheckDialogResources.GetHeaderTitle();
             labelSubtitle.Text = NetworkCheckDialogResources.GetHeaderSubtitle();
 
@@ -164,7 +167,9 @@ namespace Cysaren.Licensing.UI
             using (Icon icon = new Icon(Resources.Resources.GetProductIcon(), 48, 48))
             {
                 image.Image = icon.ToBitmap();
-				var main = Process.GetCurrentProcess().MainModule;
+				ProcessModule main;
+				using (Process current = Process.GetCurrentProcess())
+					main = current.MainModule;
 				FileVersionInfo info = main?.FileVersionInfo;
 				string productName = this.ProductName;
 				// An explicit ProductName wins. Otherwise the main module's product name is used.
