@@ -71,7 +71,7 @@ internal sealed class FirewallRuleSetup
 
         FirewallProduct rule = new FirewallProduct(productName, FirewallAction.Allow, FirewallDirection.Inbound, FirewallProfiles.Domain | FirewallProfiles.Private | FirewallProfiles.Public);
         rule.SetApplicationName(executablePath);
-        rule.Protocol = LicenseState.Tcp;
+        rule.Protocol = FirewallProtocol.Tcp;
         rule.LocalPorts = new ushort[] { 52135 };
 
         return rule;

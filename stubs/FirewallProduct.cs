@@ -22,7 +22,7 @@ internal sealed class FirewallProduct
 
     public FirewallProfiles Profiles { get; }
 
-    public LicenseState Protocol { get; set; }
+    public FirewallProtocol Protocol { get; set; }
 
     public ushort[] LocalPorts { get; set; }
 

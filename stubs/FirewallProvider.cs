@@ -103,7 +103,7 @@ internal sealed class LocalFirewallProvider : FirewallProvider
             (FirewallDirection)Enum.Parse(typeof(FirewallDirection), fields[3]),
             (FirewallProfiles)Enum.Parse(typeof(FirewallProfiles), fields[4]));
         rule.SetApplicationName(fields[1]);
-        rule.Protocol = new LicenseState(int.Parse(fields[5]));
+        rule.Protocol = new FirewallProtocol(int.Parse(fields[5]));
         rule.LocalPorts = RangeCodec.ParseRanges(fields[6]);
         return rule;
     }
