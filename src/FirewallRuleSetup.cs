@@ -8,21 +8,22 @@ using System.Security.Principal;
 using System.Text.RegularExpressions;
 
 using Cysaren.Licensing;
+using Cysaren.Licensing.NetworkCheck;
 using WindowsFirewallHelper;
 
 internal sealed class FirewallRuleSetup
 {
     private static void AddRule()
     {
-        FirewallProduct product = CreateRule();
+        FirewallProduct requested = CreateRule();
 
         // Skips adding when an identical rule exists, so repeated runs never create duplicates.
-        if (FirewallSession.GetInstance().Rules.OfType<FirewallProduct>().Any(rule => IsSameRule(rule, product)))
+        if (FirewallSession.GetInstance().Rules.OfType<FirewallProduct>().Any(rule => IsSameRule(rule, requested)))
         {
             return;
         }
 
-        FirewallSession.GetInstance().Rules.Add(product);
+        FirewallSession.GetInstance().Rules.Add(requested);
     }
 
     /// <summary>
@@ -72,17 +73,17 @@ internal sealed class FirewallRuleSetup
         FirewallProduct rule = new FirewallProduct(productName, FirewallAction.Allow, FirewallDirection.Inbound, FirewallProfiles.Domain | FirewallProfiles.Private | FirewallProfiles.Public);
         rule.SetApplicationName(executablePath);
         rule.Protocol = FirewallProtocol.Tcp;
-        rule.LocalPorts = new ushort[] { 52135 };
+        rule.LocalPorts = new ushort[] { (ushort)UdpSocketFactory.GetCoordinationPort() };
 
         return rule;
     }
 
     private static void RemoveRule()
     {
-        FirewallProduct product = CreateRule();
+        FirewallProduct requested = CreateRule();
 
         // SingleOrDefault throws if more than one identical rule exists.
-        FirewallProduct rule = FirewallSession.GetInstance().Rules.OfType<FirewallProduct>().SingleOrDefault(existing => IsSameRule(existing, product));
+        FirewallProduct rule = FirewallSession.GetInstance().Rules.OfType<FirewallProduct>().SingleOrDefault(existing => IsSameRule(existing, requested));
 
         if (rule != null)
         {
@@ -93,9 +94,8 @@ internal sealed class FirewallRuleSetup
     private static bool IsAdministrator()
     {
         WindowsIdentity identity = WindowsIdentity.GetCurrent();
-        bool isAdmin = new WindowsPrincipal(identity).IsInRole(WindowsBuiltInRole.Administrator);
 
-        return isAdmin;
+        return new WindowsPrincipal(identity).IsInRole(WindowsBuiltInRole.Administrator);
     }
 
     public void ApplyFirewallCommand()

@@ -14,12 +14,12 @@ namespace Cysaren.Licensing.NetworkCheck
     {
       var udpClient = new UdpClient();
 
-      // ReuseAddress is set before Bind so several instances on one machine can bind port 52135.
+      // ReuseAddress is set before Bind so several instances on one machine can bind the
+      // coordination port.
       udpClient.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
       udpClient.ExclusiveAddressUse = false;
       udpClient.EnableBroadcast = true;
-      // This literal must match GetCoordinationPort.
-      udpClient.Client.Bind((EndPoint) new IPEndPoint(IPAddress.Any, 52135));
+      udpClient.Client.Bind(new IPEndPoint(IPAddress.Any, GetCoordinationPort()));
 
       return udpClient;
     }
