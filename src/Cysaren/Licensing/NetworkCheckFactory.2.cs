@@ -11,12 +11,12 @@ namespace Cysaren.Licensing
 		/// </summary>
 		public static ILicenseInfoProvider CreateClient()
 		{
-			return NetworkCheck.LicenseFactory2.CreateInstanceTracker( LicenseFactory.CreateLicense() );
+			return NetworkCheck.InstanceCoordinationFactory.CreateInstanceTracker( LicenseFactory.CreateLicense() );
 		}
 
 		public static INetworkCheckServer CreateServer()
 		{
-			return NetworkCheck.LicenseFactory2.CreateValidator( LicenseFactory.CreateLicense() );
+			return NetworkCheck.InstanceCoordinationFactory.CreateCoordinator( LicenseFactory.CreateLicense() );
 		}
 
 		/// <summary>

@@ -10,12 +10,12 @@ namespace Cysaren.Licensing
         /// </summary>
         public static NetworkCheckClient CreateClient()
         {
-            return LicenseFactory2.CreateInstanceTracker(LicenseFactory.CreateLicense());
+            return InstanceCoordinationFactory.CreateInstanceTracker(LicenseFactory.CreateLicense());
         }
 
         public static NetworkCheckServer CreateServer()
         {
-            return LicenseFactory2.CreateValidator(LicenseFactory.CreateLicense());
+            return InstanceCoordinationFactory.CreateCoordinator(LicenseFactory.CreateLicense());
         }
 
         public static DialogResult OpenCheckFailedDialog(NameFilter pNetworkCheckResult, int pArticleNumber)

@@ -5,17 +5,17 @@ namespace Cysaren.Licensing.NetworkCheck
     /// <summary>
     /// Membership depends on MachineIdentity equality: same key, machine and user.
     /// </summary>
-    readonly System.Collections.Generic.ISet<MachineIdentity> knownInstances = (System.Collections.Generic.ISet<MachineIdentity>) new System.Collections.Generic.HashSet<MachineIdentity>();
+    readonly System.Collections.Generic.ISet<MachineIdentity> knownInstances = new System.Collections.Generic.HashSet<MachineIdentity>();
     readonly IHeaderCodec crypto;
     readonly MachineIdentity identity;
     readonly System.Threading.CancellationTokenSource cancellation = new System.Threading.CancellationTokenSource();
     private System.Threading.Tasks.Task receiveTask;
     private bool disposed;
 
-    public InstanceCoordinator(MachineIdentity pAesKeyFactory)
+    public InstanceCoordinator(MachineIdentity pIdentity)
     {
-      this.crypto = (IHeaderCodec) new AesHeaderCodec(pAesKeyFactory.GetKeyBytes());
-      this.identity = pAesKeyFactory;
+      this.crypto = new AesHeaderCodec(pIdentity.GetKeyBytes());
+      this.identity = pIdentity;
     }
 
     public void Start()
@@ -34,15 +34,15 @@ namespace Cysaren.Licensing.NetworkCheck
       return this.disposed;
     }
 
-    private void SetDisposed(bool pDisposing)
+    private void SetDisposed(bool pDisposed)
     {
-      this.disposed = pDisposing;
+      this.disposed = pDisposed;
     }
 
     public void Dispose()
     {
       this.Dispose(true);
-      System.GC.SuppressFinalize((object) this);
+      System.GC.SuppressFinalize(this);
     }
 
     protected void Dispose(bool pDisposing)

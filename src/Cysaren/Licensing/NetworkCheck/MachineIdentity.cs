@@ -35,25 +35,25 @@ namespace Cysaren.Licensing.NetworkCheck
       userName = System.Environment.UserName;
     }
 
-    public MachineIdentity(byte[] pLicenseKey)
+    public MachineIdentity(byte[] pKeyBytes)
     {
-      keyBytes = pLicenseKey;
+      keyBytes = pKeyBytes;
       machineName = System.Environment.MachineName;
       userName = System.Environment.UserName;
     }
 
-    public MachineIdentity(byte[] pLicenseKey, string pPayLoad)
+    public MachineIdentity(byte[] pKeyBytes, string pPayLoad)
     {
-      keyBytes = pLicenseKey;
+      keyBytes = pKeyBytes;
 
       // Payload must be "machine|user", the form ToString produces. "PC1|alice" gives machine
       // "PC1" and user "alice"; a name containing a pipe yields more than two parts and throws.
-      var arr = pPayLoad.Split('|');
+      var parts = pPayLoad.Split('|');
 
-      if (arr.Length == 2)
+      if (parts.Length == 2)
       {
-        machineName = arr[0];
-        userName = arr[1];
+        machineName = parts[0];
+        userName = parts[1];
         return;
       }
 
@@ -74,7 +74,7 @@ namespace Cysaren.Licensing.NetworkCheck
     {
       if (pOther == null)
         return false;
-      return this.GetKeyBytes().SequenceEqual<byte>((IEnumerable<byte>)pOther.GetKeyBytes()) && this.GetMachineName() == pOther.GetMachineName() && this.GetUserName() == pOther.GetUserName();
+      return this.GetKeyBytes().SequenceEqual(pOther.GetKeyBytes()) && this.GetMachineName() == pOther.GetMachineName() && this.GetUserName() == pOther.GetUserName();
     }
 
     public override int GetHashCode()

@@ -1,28 +1,28 @@
 namespace Cysaren.Licensing.NetworkCheck
 {
-  internal static class LicenseFactory2
+  internal static class InstanceCoordinationFactory
   {
-    public static INetworkCheckServer CreateValidator(ILicense pLicense)
+    public static INetworkCheckServer CreateCoordinator(ILicense pLicense)
     {
-      // Both factories use the same check, so the validator and the tracker either both coordinate
-      // or both do nothing.
-      return LicenseFactory2.ShouldCoordinateInstances(pLicense) ?
-        (INetworkCheckServer)new InstanceCoordinator(new MachineIdentity(LicenseFactory2.HashLicenseKey(pLicense.LicenseKey))) :
-        (INetworkCheckServer)new NullInstanceCoordinator();
+      // Both factories use the same check, so the coordinator and the tracker either both
+      // coordinate or both do nothing.
+      return InstanceCoordinationFactory.ShouldCoordinateInstances(pLicense) ?
+        (INetworkCheckServer)new InstanceCoordinator(new MachineIdentity(InstanceCoordinationFactory.HashLicenseKey(pLicense.LicenseKey))) :
+        new NullInstanceCoordinator();
     }
 
     public static ILicenseInfoProvider CreateInstanceTracker(ILicense pLicense)
     {
-      return LicenseFactory2.ShouldCoordinateInstances(pLicense) ?
-        new InstanceTracker(new MachineIdentity(LicenseFactory2.HashLicenseKey(pLicense.LicenseKey)), pLicense.InstanceCount) :
+      return InstanceCoordinationFactory.ShouldCoordinateInstances(pLicense) ?
+        new InstanceTracker(new MachineIdentity(InstanceCoordinationFactory.HashLicenseKey(pLicense.LicenseKey)), pLicense.InstanceCount) :
         (ILicenseInfoProvider)new NullInstanceTracker();
     }
 
     private static byte[] HashLicenseKey(string pLicenseKey)
     {
       // UTF-16 encoding is part of the hash; changing it gives a different 32-byte identity key.
-      using (System.Security.Cryptography.SHA256 cryptographyShA256 = System.Security.Cryptography.SHA256.Create())
-        return cryptographyShA256.ComputeHash(System.Text.Encoding.Unicode.GetBytes(pLicenseKey));
+      using (System.Security.Cryptography.SHA256 sha256 = System.Security.Cryptography.SHA256.Create())
+        return sha256.ComputeHash(System.Text.Encoding.Unicode.GetBytes(pLicenseKey));
     }
 
     private static bool ShouldCoordinateInstances(ILicense pLicense)
