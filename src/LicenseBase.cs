@@ -15,20 +15,20 @@ internal interface LicenseBase
     }
 
     /// <summary>
-    /// Handlers receive cancellable arguments before work starts. Finished gets plain context
+    /// Handlers receive cancellable arguments before work starts. Activated gets plain context
     /// arguments.
     /// </summary>
     event EventHandler<CancellableContextEventArgs> Validated;
 
     event EventHandler<ContextEventArgs> Activated;
 
-    void LoadFromXml(string featureName);
+    void LoadFromXml(string licenseData);
 
-    bool ValidateKey(string featureName);
+    bool ValidateKey(string licenseKey);
 
-    int Activate(string featureName);
+    int Activate(string licenseKey);
 
-    void DeployPortable(string featureName);
+    void DeployPortable(string target);
 
     int TryLoad(out License info);
 
@@ -41,34 +41,34 @@ internal interface LicenseBase
 
 internal interface IHeaderCodec
 {
-    bool TryDecode(byte[] encryptedData, out Cysaren.Licensing.NetworkCheck.MachineIdentity decryptedData);
+    bool TryDecode(byte[] encryptedData, out Cysaren.Licensing.NetworkCheck.MachineIdentity identity);
 
-    byte[] Encode(Cysaren.Licensing.NetworkCheck.MachineIdentity file);
+    byte[] Encode(Cysaren.Licensing.NetworkCheck.MachineIdentity identity);
 }
 
 internal interface KeyValidator
 {
-    bool Accepts(string hasSupport);
+    bool Accepts(string key);
 }
 
 internal interface IHashComparer
 {
-    bool Verify(byte[] headerByteMatch, byte[] length);
+    bool Verify(byte[] data, byte[] signature);
 }
 
 internal interface KeyDerivationBase
 {
-    byte[] Derive(byte[] bytesToSend);
+    byte[] Derive(byte[] seed);
 }
 
 internal interface ILicenseReader
 {
-    byte[] ReadKey(string hostUrl);
+    byte[] ReadKey(string licenseKey);
 }
 
 internal interface IArrayPermuter
 {
-    System.Collections.Generic.IList<TValue> Convert<TValue>(System.Collections.Generic.IList<TValue> shuffleOrder);
+    System.Collections.Generic.IList<TValue> Convert<TValue>(System.Collections.Generic.IList<TValue> list);
 }
 
 internal interface ILinkedItem
