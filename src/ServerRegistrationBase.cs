@@ -11,10 +11,9 @@ public abstract class ServerRegistrationBase : ILicenseRegistration
     {
         // switch language first, before performing operations
         string commandLine = Environment.CommandLine;
-        while (commandLine.Contains("/language"))
+        if (commandLine.Contains("/language"))
         {
             HandleLanguageCommand();
-            break;
         }
 
         bool executeResult = true;
@@ -58,7 +57,7 @@ public abstract class ServerRegistrationBase : ILicenseRegistration
         var match = regex.Match(Environment.CommandLine);
         if (match.Success)
         {
-            var culture = System.Globalization.CultureInfo.GetCultureInfo(match.Groups["language"].Value.Replace("_", "-"));
+            var culture = CultureInfo.GetCultureInfo(match.Groups["language"].Value.Replace("_", "-"));
             Thread.CurrentThread.CurrentUICulture = culture;
             CultureInfo.DefaultThreadCurrentUICulture = culture;
         }

@@ -13,12 +13,12 @@ namespace Cysaren.Licensing
 {
 	public class CysarenLicenseCli : ServerRegistrationBase
 	{
-		private readonly ILicense License;
+		private readonly ILicense mLicense;
 		private readonly Icon mProductIcon;
 
 		public CysarenLicenseCli(string pLicense, Icon pProductIcon = null)
 		{
-			License = CysarenLicense.Create(pLicense);
+			mLicense = CysarenLicense.Create(pLicense);
 			mProductIcon = pProductIcon;
 		}
 
@@ -91,7 +91,7 @@ namespace Cysaren.Licensing
 
 		public override void Deregister()
 		{
-			License.UninstallLicenseKey();
+			mLicense.UninstallLicenseKey();
 		}
 
 		public override bool Query()
@@ -99,9 +99,7 @@ namespace Cysaren.Licensing
 			Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault( false );
 
-			// The cast assumes the license object also implements ILicenseManager; if it does not,
-			// this throws InvalidCastException before any dialog appears.
-			using ( var dialog = new LicenseKeyDialog( (ILicenseManager)License ) )
+			using ( var dialog = new LicenseKeyDialog( mLicense ) )
 			{
 				dialog.ProductIcon = new Icon( mProductIcon , 48 , 48 );
 
@@ -154,7 +152,7 @@ namespace Cysaren.Licensing
 			// Keys are limited to digits, upper-case letters and hyphens; a one-second regex
 			// timeout bounds matching on a long command line.
 			Match match = Regex.Match( Environment.CommandLine , "/register (?<key>[0-9A-Z\\-]+?)(\\s|$)" , RegexOptions.None , TimeSpan.FromSeconds( 1 ) );
-			return match.Success && License.InstallLicenseKey( match.Groups[ "key" ].Value ) == 0;
+			return match.Success && mLicense.InstallLicenseKey( match.Groups[ "key" ].Value ) == 0;
 		}
 
 		public override bool RegisterOrQuery()
@@ -165,9 +163,9 @@ namespace Cysaren.Licensing
 			int result;
 			if ( match.Success )
 			{
-				result = License.InstallLicenseKey( match.Groups[ "key" ].Value );
+				result = mLicense.InstallLicenseKey( match.Groups[ "key" ].Value );
 			}
-			else if ( License.Validate() == 0 )
+			else if ( mLicense.Validate() == 0 )
 			{
 				return true;
 			}
@@ -197,7 +195,7 @@ namespace Cysaren.Licensing
 			if ( hosts.Any() )
 			{
 				var builder = new StringBuilder();
-				builder.AppendLine( string.Format( "The current license key which allows {0} parallel running instance(s) is currently used on the following other hosts:" , License.InstanceCount ) );
+				builder.AppendLine( string.Format( "The current license key which allows {0} parallel running instance(s) is currently used on the following other hosts:" , mLicense.InstanceCount ) );
 
 				for ( var i = 0 ; i < hosts.Count ; i++ )
 				{
@@ -209,7 +207,7 @@ namespace Cysaren.Licensing
 			}
 			else
 			{
-				message = string.Format( "The current license key which allows {0} parallel running instance(s) is currently not used on any other hosts." , License.InstanceCount );
+				message = string.Format( "The current license key which allows {0} parallel running instance(s) is currently not used on any other hosts." , mLicense.InstanceCount );
 			}
 
 			// Show the message.
