@@ -75,13 +75,13 @@ namespace Cysaren.Licensing.Tests
             RunDialog(() =>
             {
                 Clipboard.SetText("not a key");
-                Assert.False(viewModel.HasChanged(true));
+                Assert.False(viewModel.PasteFromClipboard(true));
                 Assert.Equal("", viewModel.LicenseKeyTextBox);
-                Assert.True(viewModel.HasChanged(false));
+                Assert.True(viewModel.PasteFromClipboard(false));
                 Assert.Equal("not a key", viewModel.LicenseKeyTextBox);
 
                 Clipboard.SetText(" " + LicenseTests.GarbageKey + " ");
-                Assert.True(viewModel.HasChanged(true));
+                Assert.True(viewModel.PasteFromClipboard(true));
                 Assert.Equal(LicenseTests.GarbageKey, viewModel.LicenseKeyTextBox);
                 return 0;
             });

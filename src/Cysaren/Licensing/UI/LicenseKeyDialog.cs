@@ -147,7 +147,7 @@ namespace Cysaren.Licensing.UI
 
 			// Paste passes false, while re-activation with text present passes true.
 			if (!string.IsNullOrEmpty(dialog.textBox.Text))
-				dialog.m_ViewModel.HasChanged(true);
+				dialog.m_ViewModel.PasteFromClipboard(true);
 		}
 
 		/// <summary>
@@ -188,7 +188,7 @@ namespace Cysaren.Licensing.UI
 		/// <param name="e">Event data</param>
 		private void OnPasteFromClipboardButtonClick(object sender, EventArgs e)
 		{
-			m_ViewModel.HasChanged(false);
+			m_ViewModel.PasteFromClipboard(false);
 		}
 
 		/// <summary>
@@ -196,7 +196,7 @@ namespace Cysaren.Licensing.UI
 		/// </summary>
 		/// <param name="sender">The source of the event</param>
 		/// <param name="e">Event data</param>
-		private void OnTextBoxShown(object sender, EventArgs e)
+		private void OnDialogShown(object sender, EventArgs e)
 		{
 			// Built at Shown rather than in the constructor, so ProductName and ProductVersion set
 			// after construction are still used.
@@ -516,7 +516,7 @@ namespace Cysaren.Licensing.UI
 			this.StartPosition = FormStartPosition.CenterParent;
 			this.Text = "LicenseKeyDialog";
 			this.Activated += new EventHandler(this.OnActivated);
-			this.Shown += new EventHandler(this.OnTextBoxShown);
+			this.Shown += new EventHandler(this.OnDialogShown);
 			this.headerPanel.ResumeLayout(false);
 			this.headerPanel.PerformLayout();
 			this.tableLayoutPanel.ResumeLayout(false);

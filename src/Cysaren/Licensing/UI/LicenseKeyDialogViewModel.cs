@@ -45,7 +45,7 @@ namespace Cysaren.Licensing.UI
 		/// Takes the clipboard's text into the text box; with pOnlyLicenseKeys only text of the form
 		/// of a key. Returns whether the box changed.
 		/// </summary>
-		public bool HasChanged(bool pOnlyLicenseKeys)
+		public bool PasteFromClipboard(bool pOnlyLicenseKeys)
 		{
 			if (!Clipboard.ContainsText())
 				return false;
