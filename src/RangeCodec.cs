@@ -12,12 +12,12 @@ internal static class RangeCodec
     /// 하나만일 때는 3만 
     /// ==> 3
     /// </summary>
-    public static string FormatRanges(ushort[] x)
+    public static string FormatRanges(ushort[] values)
     {
         // After sorting and removing duplicates, a value minus its index stays the same across a
         // run of consecutive numbers. For example, 3,4,5,7,8,10 gives 3,3,3,4,4,5, so each run
         // forms one group. Runs shorter than three are written as single values.
-        return string.Join(",", x.Distinct()
+        return string.Join(",", values.Distinct()
             .OrderBy(v => v)
             .Select((v, i) => new ValueDelta<ushort, int>(v, v - i))
             .GroupBy(p => p.GroupId())
@@ -34,31 +34,31 @@ internal static class RangeCodec
     /// 
     /// 3, 4, 5, 7, 8, 10으로 변환한다.
     /// </summary>
-    public static ushort[] ParseRanges(string x)
+    public static ushort[] ParseRanges(string text)
     {
         // Null, empty or whitespace-only input returns an empty array.
-        return string.IsNullOrEmpty(x?.Trim()) == false ?
-            x.Trim().Split(',')
+        return string.IsNullOrEmpty(text?.Trim()) == false ?
+            text.Trim().Split(',')
                     .SelectMany(token =>
                     {
                         /// 콤마로 나누어진 요소에 - 이가 포함될 수 있다.
-                        var y = token.Trim().Split('-');
+                        var bounds = token.Trim().Split('-');
 
-                        if (y.Length == 2)
+                        if (bounds.Length == 2)
                         {
-                            if (ushort.TryParse(y[0].Trim(), out var xy) &&
-                                ushort.TryParse(y[1].Trim(), out var yy) && xy <= yy)
+                            if (ushort.TryParse(bounds[0].Trim(), out var first) &&
+                                ushort.TryParse(bounds[1].Trim(), out var last) && first <= last)
                             {
-                                return Enumerable.Range(xy, yy - xy + 1)
+                                return Enumerable.Range(first, last - first + 1)
                                                  .Select(n => (ushort)n);
                             }
                         }
 
-                        if (y.Length == 1)
+                        if (bounds.Length == 1)
                         {
-                            if (ushort.TryParse(token.Trim(), out var y1))
+                            if (ushort.TryParse(token.Trim(), out var single))
                             {
-                                return new ushort[] { y1 };
+                                return new ushort[] { single };
                             }
                         }
 
