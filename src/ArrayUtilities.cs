@@ -16,7 +16,7 @@ internal abstract class ArrayUtilities
         byte[] result = new byte[length];
         // Bytes past the end of data are not copied, so the tail stays zero. For example, length 4
         // with from 2 and to 6 gives data[2..3] followed by two zeros.
-        System.Array.Copy((Array)data, from, (Array)result, 0, System.Math.Min(length, data.Length - from));
+        System.Array.Copy(data, from, result, 0, System.Math.Min(length, data.Length - from));
         return result;
     }
 

@@ -21,9 +21,9 @@ internal sealed class EndianConverter
         // Writes exactly the four bytes startIndex..startIndex+3, most significant first;
         // 0x12345678 becomes 12 34 56 78. The Byte cast keeps only the low 8 bits of each shifted
         // value.
-        buffer[startIndex] = (Byte)((uint)x >> 24);
-        buffer[startIndex + 1] = (Byte)((uint)x >> 16);
-        buffer[startIndex + 2] = (Byte)((uint)x >> 8);
+        buffer[startIndex] = (Byte)(x >> 24);
+        buffer[startIndex + 1] = (Byte)(x >> 16);
+        buffer[startIndex + 2] = (Byte)(x >> 8);
         buffer[startIndex + 3] = (Byte)x;
     }
 
@@ -53,9 +53,9 @@ internal sealed class EndianConverter
     {
         // Least significant byte first; 0x12345678 becomes 78 56 34 12.
         buffer[startIndex] = (Byte)x;
-        buffer[startIndex + 1] = (Byte)((uint)x >> 8);
-        buffer[startIndex + 2] = (Byte)((uint)x >> 16);
-        buffer[startIndex + 3] = (Byte)((uint)x >> 24);
+        buffer[startIndex + 1] = (Byte)(x >> 8);
+        buffer[startIndex + 2] = (Byte)(x >> 16);
+        buffer[startIndex + 3] = (Byte)(x >> 24);
     }
 
     /// <summary>

@@ -3,7 +3,7 @@ static class EnumFlagHelpers {
     if (!typeof(T).IsEnum)
       throw new System.ArgumentException
       ("T must be of enumerable type");
-    System.TypeCode typeCode = System.Convert.GetTypeCode((object)value);
+    System.TypeCode typeCode = System.Convert.GetTypeCode(value);
     switch (typeCode) {
       case System.TypeCode.Boolean:
         // A Boolean-backed type must match exactly.
@@ -51,7 +51,7 @@ static class EnumFlagHelpers {
         return (ulong)(object)flags == 0ul;
       default:
         // Other type codes fall back to plain equality.
-        return value.Equals((object)flags);
+        return value.Equals(flags);
     }
   }
 }

@@ -1,6 +1,3 @@
-using System.Windows.Forms;
-using System.Security.Cryptography;
-
 /// <summary>
 /// Decoding trees for one block. lengthCodes covers literals, end-of-block and lengths.
 /// distanceCodes covers copy distances.

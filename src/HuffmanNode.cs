@@ -1,6 +1,3 @@
-using System.Windows.Forms;
-using System.Security.Cryptography;
-
 /// <summary>
 /// Bit 1 moves to right and bit 0 moves to left. symbol is read only once isLeaf is set.
 /// </summary>

@@ -1,8 +1,3 @@
-using System;
-using System.Windows.Forms;
-using System.Reflection;
-using System.Security.Cryptography;
-
 [global::System.Reflection.DefaultMemberAttribute("Item")]
 internal sealed class IntVector
 {

@@ -202,7 +202,7 @@ public override
 int GetHashCode()
 {
 // Computed on first call and reused, so it reflects the address and mask held at that time.
-return cachedHashCode ?? ( cachedHashCode = ( cachedHashCode = ( ( GetAddress() != null ) ? GetAddress().GetHashCode() : 0 ) * 397 ) ^
+return cachedHashCode ?? ( cachedHashCode = ( ( ( GetAddress() != null ) ? GetAddress().GetHashCode() : 0 ) * 397 ) ^
 ( ( GetMask() != null ) ? GetMask().GetHashCode() : 0 ) ).Value;
 }
 

@@ -6,10 +6,10 @@ internal static unsafe class NativeInterop
 	/// <summary>
 	/// Mode 0 uses its own flag; mode 1 adds one more flag to the set used by every other value.
 	/// </summary>
-	public static int RunNativeQuery(string cmd, int protocol)
+	public static int RunNativeQuery(string path, int mode)
 	{
 		// Unmanaged copy of the path, which must stay valid until the native call returns.
-		var buffer = Marshal.StringToHGlobalUni(cmd);
+		var buffer = Marshal.StringToHGlobalUni(path);
 
 		var result = default(int);
 		try
@@ -17,7 +17,7 @@ internal static unsafe class NativeInterop
 			var completionRoutineFlags = 0U;
 			var commandFlags = 0U;
 
-			switch (protocol)
+			switch (mode)
 			{
 				case 0:
 					commandFlags |= 16U;
