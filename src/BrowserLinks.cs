@@ -2,33 +2,33 @@ internal static class BrowserLinks
 {
 	public static void OpenCustomerArea()
 	{
-		string text = "https://customers.example/?language=";
-		string text2;
+		string baseUrl = "https://customers.example/?language=";
+		string url;
 		// Only a German UI culture gets the DE page; every other culture, including neutral ones,
 		// falls back to EN.
 		if (System.Threading.Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName == "de")
 		{
-			text2 = text + "DE";
+			url = baseUrl + "DE";
 		}
 		else
 		{
-			text2 = text + "EN";
+			url = baseUrl + "EN";
 		}
-		System.Diagnostics.Process.Start(text2);
+		System.Diagnostics.Process.Start(url);
 	}
 
 	public static void OpenPurchasePage(int articleNumber)
 	{
-		string fileName = string.Format("https://customers.example/prices.php?article_no={0}&language=", articleNumber);
-		string text;
+		string baseUrl = string.Format("https://customers.example/prices.php?article_no={0}&language=", articleNumber);
+		string url;
 		if (System.Threading.Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName == "de")
 		{
-			text = fileName + "DE";
+			url = baseUrl + "DE";
 		}
 		else
 		{
-			text = fileName + "EN";
+			url = baseUrl + "EN";
 		}
-		System.Diagnostics.Process.Start(text);
+		System.Diagnostics.Process.Start(url);
 	}
 }

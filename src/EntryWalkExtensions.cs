@@ -4,16 +4,16 @@ internal static class EntryWalkExtensions
 {
 
 	internal static IEnumerable<ISignerInfo> WalkEntries(this ISignerInfo source,
-	int depth, bool recursive)
+	int versionMask, bool recursive)
 	{
 		foreach (var entry in source.GetCounterSignatures())
 		{
-			// depth is a bit mask. A countersignature matches when its Version shares a bit with
-			// it, so 0 matches nothing.
-			if ((entry.Version & depth) > 0)
+			// A countersignature matches when its Version shares a bit with versionMask, so 0
+			// matches nothing.
+			if ((entry.Version & versionMask) > 0)
 			{
 				yield return entry;
-				foreach (var nested in entry.WalkEntries(depth, recursive))
+				foreach (var nested in entry.WalkEntries(versionMask, recursive))
 				{
 					yield return nested;
 				}
@@ -22,7 +22,7 @@ internal static class EntryWalkExtensions
 			// A non-matching entry is descended into only when recursive is set.
 			if (recursive)
 			{
-				foreach (var nested in entry.WalkEntries(depth, recursive))
+				foreach (var nested in entry.WalkEntries(versionMask, recursive))
 				{
 					yield return nested;
 				}
@@ -31,18 +31,18 @@ internal static class EntryWalkExtensions
 	}
 
 	internal static IEnumerable<ISignerInfo> WalkList(this IReadOnlyList<ISignerInfo> source,
-	int depth, bool recursive)
+	int versionMask, bool recursive)
 	{
 		foreach (var entry in source)
 		{
-			if ((entry.Version & depth) > 0)
+			if ((entry.Version & versionMask) > 0)
 			{
 				yield return entry;
 			}
 
 			// Top-level signers are always searched for countersignatures, whether or not they
 			// matched.
-			foreach (var nested in entry.WalkEntries(depth, recursive))
+			foreach (var nested in entry.WalkEntries(versionMask, recursive))
 			{
 				yield return nested;
 			}
